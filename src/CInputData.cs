@@ -65,6 +65,8 @@ namespace TellaDor
 		//应用EXB文件函数
 		public CInputData()
 		{
+            //注册GB2312等代码页编码
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 		}
         public int InitForExb()
         {

@@ -1,0 +1,47 @@
+// Stand-in for the OleDb/Jet provider: OleDbCommand runs the Jet SQL of the caller on SQLite,
+// turning the few Jet forms that SQLite lacks into their SQLite meaning.
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace System.Data.OleDb
+{
+    public class OleDbCommand
+    {
+        public string CommandText = "";
+        public OleDbTransaction Transaction;
+
+        private OleDbConnection connection;
+
+        internal OleDbCommand(OleDbConnection connection)
+        {
+            this.connection = connection;
+        }
+
+        public int ExecuteNonQuery()
+        {
+            return this.Prepare().ExecuteNonQuery();
+        }
+
+        public OleDbDataReader ExecuteReader()
+        {
+            return new OleDbDataReader(this.Prepare().ExecuteReader());
+        }
+
+        internal SqliteCommand Prepare()
+        {
+            //自动编号列
+            string sql = Regex.Replace(this.CommandText, @"\bINT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY",
+                "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+            //其他数据库的表: cappman.dbo.itemdetl
+            foreach (Match m in Regex.Matches(sql, @"\b(\w+)\.dbo\.", RegexOptions.IgnoreCase))
+                this.connection.Attach(m.Groups[1].Value);
+            sql = Regex.Replace(sql, @"\b(\w+)\.dbo\.", "[$1].", RegexOptions.IgnoreCase);
+
+            SqliteCommand inner = this.connection.Inner.CreateCommand();
+            inner.CommandText = sql;
+            if (this.Transaction != null)
+                inner.Transaction = this.Transaction.Inner;
+            return inner;
+        }
+    }
+}
