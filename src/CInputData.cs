@@ -107,6 +107,7 @@ namespace TellaDor
             try
             {
                 Cn.Open();
+                this.cmd = Cn.CreateCommand();
                 return 1;
             }
             catch
@@ -1094,6 +1095,8 @@ namespace TellaDor
                 dr.Close();
                 //产生新的的工艺卡
                 CardId = this.GenCardId(CardName, CardType, out DescTab, out DetlTab);
+                gTableDesc = DescTab;
+                gTableDetl = DetlTab;
             }
             catch
             {
@@ -1690,7 +1693,7 @@ namespace TellaDor
                     }
                 }
                 this.txtReader.Close();
-                return this.gItemId;
+                return this.gPaperId;
             }
             catch
             {
