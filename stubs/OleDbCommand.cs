@@ -33,9 +33,11 @@ namespace System.Data.OleDb
             string sql = Regex.Replace(this.CommandText, @"\bINT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY",
                 "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
             //其他数据库的表: cappman.dbo.itemdetl
-            foreach (Match m in Regex.Matches(sql, @"\b(\w+)\.dbo\.", RegexOptions.IgnoreCase))
+            sql = Regex.Replace(sql, @"\b(\w+)\.dbo\.", m =>
+            {
                 this.connection.Attach(m.Groups[1].Value);
-            sql = Regex.Replace(sql, @"\b(\w+)\.dbo\.", "[$1].", RegexOptions.IgnoreCase);
+                return "[" + m.Groups[1].Value + "].";
+            }, RegexOptions.IgnoreCase);
 
             SqliteCommand inner = this.connection.Inner.CreateCommand();
             inner.CommandText = sql;
