@@ -1677,6 +1677,7 @@ namespace TellaDor
                 this.cmd = Cn.CreateCommand();
 
                 //打开文本文件
+                this.gPaperId = "";
                 this.txtReader = new StreamReader(txtFilename, System.Text.Encoding.GetEncoding("gb2312"));
                 while ((DataStr = this.txtReader.ReadLine()) != null)
                 {

@@ -176,11 +176,13 @@ namespace TellaDor.Tests
         [Fact]
         public void CxpWithoutPartCodeIsError602()
         {
+            string exb = this.Write("a100.exb.txt", Exb);
+            this.Data.InitForExb();
+            Assert.NotEqual("", this.Data.InputExbData(exb, exb, 1));
             string file = this.Write("bad.cxp.txt", Cxp.Substring(0, Cxp.IndexOf("[**开始工艺卡片信息**]")).Replace("零件代号=A100-1", "") + "[**结束工艺规程信息**]");
             this.Data.InitForCxp();
 
-            this.Data.InputCxpData(file, file, 2);
-
+            Assert.Equal("", this.Data.InputCxpData(file, file, 2));
             Assert.Equal(602, this.Data.gErrorCode);
             Assert.Equal(0, this.Count("ItemRegu"));
         }
