@@ -74,6 +74,11 @@ namespace TellaDor
             {
                 Header = this.GetInputInfo("标题栏");
                 DetlTab = this.GetInputInfo("明细表");
+                if (Header == null || DetlTab == null)
+                {
+                    gErrorCode = 11;
+                    return 0;
+                }
                 this.GetHeaderEnCodeAttrib();
                 this.GetDetlEnCodeAttrib();
                 return 1;
@@ -89,6 +94,11 @@ namespace TellaDor
             try
             {
                 CommonInfo = this.GetInputInfo("公共信息");
+                if (CommonInfo == null)
+                {
+                    gErrorCode = 12;
+                    return 0;
+                }
                 return 1;
             }
             catch
@@ -428,12 +438,14 @@ namespace TellaDor
             {
                 if (ReguId == "")
                     ReguId = "#";
-                sql1 = "Delete from itemfile where ItemId='" + ItemId + "' and ReguId='"+ReguId+"' and FileName='"+FileName+"'";
+                this.cmd.Parameters.Clear();
+                sql1 = "Delete from itemfile where ItemId='" + ItemId + "' and ReguId='"+ReguId+"' and FileName="+this.AddParam(FileName);
                 cmd.CommandText = sql1;
                 cmd.ExecuteNonQuery();
+                this.cmd.Parameters.Clear();
                 sql1 = "Insert Into ItemFile(ItemId,ReguId,FullPathFileName,FileName,FileType";
                 sql = ""
-                    + "   VALUES('" + ItemId + "','" + ReguId + "','" + FullPathFileName + "','" + FileName + "'," + FileType;
+                    + "   VALUES('" + ItemId + "','" + ReguId + "'," + this.AddParam(FullPathFileName) + "," + this.AddParam(FileName) + "," + FileType;
                 sql1 += ")";
                 sql += ")";
                 sql1 += sql;
@@ -528,6 +540,7 @@ namespace TellaDor
                     }
                 }
 
+                this.cmd.Parameters.Clear();
                 sql = ""
                     + "SELECT ItemId from itemencode where 2>1 ";
                 if (flag == 0)
@@ -540,9 +553,9 @@ namespace TellaDor
                         if (sql1 == "Code")
                         {
                             if (i == 0)
-                                sql += " and (((" + sql1 + "='" + sql2 + "')";
+                                sql += " and (((" + sql1 + "=" + this.AddParam(sql2) + ")";
                             else
-                                sql += " and (" + sql1 + "='" + sql2 + "')";
+                                sql += " and (" + sql1 + "=" + this.AddParam(sql2) + ")";
 
                         }
                         else
@@ -550,15 +563,17 @@ namespace TellaDor
                             if (sql2 != "")
                             {
                                 if (i == 0)
-                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "='" + sql2 + "')";
+                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
                                 else
-                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "='" + sql2 + "')";
+                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
 
                             }
+                            else if (i == 0)
+                                sql += " and (((1=1)";
                         }
                     }
                     TempV = this.Header.GetValue("Code");
-                    sql += " and Flag=0) Or (Code='" + TempV + "' and Flag<>0))";
+                    sql += " and Flag=0) Or (Code=" + this.AddParam(TempV) + " and Flag<>0))";
                 }
                 else
                 {
@@ -569,24 +584,26 @@ namespace TellaDor
                         if (sql1 == "Code" || sql1=="Name")
                         {
                             if (i == 0)
-                                sql += " and (((" + sql1 + "='" + sql2 + "')";
+                                sql += " and (((" + sql1 + "=" + this.AddParam(sql2) + ")";
                             else
-                                sql += " and (" + sql1 + "='" + sql2 + "')";
+                                sql += " and (" + sql1 + "=" + this.AddParam(sql2) + ")";
                         }
                         else
                         {
                             if (sql2 != "")
                             {
                                 if (i == 0)
-                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "='" + sql2 + "')";
+                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
                                 else
-                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "='" + sql2 + "')";
+                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
 
                             }
+                            else if (i == 0)
+                                sql += " and (((1=1)";
                         }
                     }
                     TempV = this.DetlTab.GetValue("Code");
-                    sql += " and Flag=1) Or (Code='" + TempV + "' and Flag<>1))";
+                    sql += " and Flag=1) Or (Code=" + this.AddParam(TempV) + " and Flag<>1))";
                 }
 
                 //查找用以判断的字符串
@@ -619,6 +636,7 @@ namespace TellaDor
                 dr.Close();
 
                 //如果没有此记录，则生成新的记录
+                this.cmd.Parameters.Clear();
                 if (nCount == 0)
                 {
                     //得到新的编号
@@ -639,7 +657,7 @@ namespace TellaDor
                     sql = ""
                         + "Insert Into ItemEnCode(ItemId,ProdCode,Code,Name,Spec,Material,Flag)";
                     sql1 = ""
-                        + "   VALUES('" + cWorkSheetId + "','" + this.gProdCode + "','" + TempValue + "','" + TempValue1 + "','" + TempValue2 + "','" + TempValue3 + "'," + flag + ")";
+                        + "   VALUES('" + cWorkSheetId + "'," + this.AddParam(this.gProdCode) + "," + this.AddParam(TempValue) + "," + this.AddParam(TempValue1) + "," + this.AddParam(TempValue2) + "," + this.AddParam(TempValue3) + "," + flag + ")";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -649,13 +667,13 @@ namespace TellaDor
                 {
                     sql = "Update ItemEnCode set Flag="+flag;
                     if (TempValue != "")
-                        sql += ", Code='" + TempValue+"'";
+                        sql += ", Code=" + this.AddParam(TempValue);
                     if (TempValue1 != "")
-                        sql += ", Name='" + TempValue1 + "'";
+                        sql += ", Name=" + this.AddParam(TempValue1);
                     if (TempValue2 != "")
-                        sql += ", Spec='" + TempValue2 + "'";
+                        sql += ", Spec=" + this.AddParam(TempValue2);
                     if (TempValue3 != "")
-                        sql += ", Material='" + TempValue3 + "'";
+                        sql += ", Material=" + this.AddParam(TempValue3);
                     sql += "  where ItemId='" + cWorkSheetId+"'";
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -745,16 +763,17 @@ namespace TellaDor
             }
             try
             {
+                this.cmd.Parameters.Clear();
                 if (ProdCode == "#")
                     sql = ""
-                        + "SELECT ItemId from itemencode where  Code='" + PartCode + "'";
+                        + "SELECT ItemId from itemencode where  Code=" + this.AddParam(PartCode);
                 else
                 {
 
                     sql = ""
-                        + "SELECT ItemId from itemencode where  Code='" + PartCode + "'";
+                        + "SELECT ItemId from itemencode where  Code=" + this.AddParam(PartCode);
                      if (PartName != "")
-                         sql = sql+"  and  Name='" + PartName + "'";
+                         sql = sql+"  and  Name=" + this.AddParam(PartName);
 
                 }
                 //按照算法查找
@@ -768,7 +787,8 @@ namespace TellaDor
                 dr.Close();
                 if (nCount == 0 && PartName != "")
                 {
-                    sql = "SELECT ItemId from itemencode where ProdCode='" + ProdCode + "' and Code='" + PartCode + "'";
+                    this.cmd.Parameters.Clear();
+                    sql = "SELECT ItemId from itemencode where ProdCode=" + this.AddParam(ProdCode) + " and Code=" + this.AddParam(PartCode);
                     cmd.CommandText = sql;
                     dr = cmd.ExecuteReader();
                     if (dr.Read())
@@ -780,6 +800,7 @@ namespace TellaDor
                 }
 
                 //如果没有此记录，则生成新的记录
+                this.cmd.Parameters.Clear();
                 if (nCount == 0)
                 {
                     //得到新的编号
@@ -800,7 +821,7 @@ namespace TellaDor
                     sql = ""
                         + "Insert Into ItemEnCode(ItemId,ProdCode,Code,Name,Flag";
                     sql1 = ""
-                        + "   VALUES('" + PaperId + "','" + ProdCode + "','" + PartCode + "','" + PartName + "'," + flag;
+                        + "   VALUES('" + PaperId + "'," + this.AddParam(ProdCode) + "," + this.AddParam(PartCode) + "," + this.AddParam(PartName) + "," + flag;
 
                     sql += ")";
                     sql1 += ")";
@@ -830,9 +851,10 @@ namespace TellaDor
             
             try
             {
+                this.cmd.Parameters.Clear();
                 sql = "SELECT Id from itemreguencode where ItemId='" + PaperId + "' and ReguId='" + ReguId + "'";
                 if (this.gDocItemId == "")
-                    sql += " and FileName='" + this.gFileName + "'";
+                    sql += " and FileName=" + this.AddParam(this.gFileName);
                 else
                     sql += " and ItemDocId='" + this.gDocItemId + "'";
                 //按照算法查找
@@ -863,10 +885,11 @@ namespace TellaDor
                     dr.Close();
 
                     //插入新的信息
+                    this.cmd.Parameters.Clear();
                     sql = ""
                         + "Insert Into ItemReguEnCode(Id,ItemId,ReguId,ItemDocId,FileName";
                     sql1 = ""
-                        + "   VALUES('" + ReguNo + "','" + PaperId + "','" + ReguId + "','" + this.gDocItemId + "','" + this.gFileName + "'";
+                        + "   VALUES('" + ReguNo + "','" + PaperId + "','" + ReguId + "','" + this.gDocItemId + "'," + this.AddParam(this.gFileName);
 
                     sql += ")";
                     sql1 += ")";
@@ -896,7 +919,8 @@ namespace TellaDor
 
             try
             {
-                sql = "SELECT ReguId from ReguDesc where Name='" + ReguName + "'";
+                this.cmd.Parameters.Clear();
+                sql = "SELECT ReguId from ReguDesc where Name=" + this.AddParam(ReguName);
                 //按照算法查找
                 cmd.CommandText = sql;
                 OleDbDataReader dr = cmd.ExecuteReader();
@@ -925,10 +949,11 @@ namespace TellaDor
                     dr.Close();
 
                     //插入新的信息
+                    this.cmd.Parameters.Clear();
                     sql = ""
                         + "Insert Into ReguDesc(ReguId,Name";
                     sql1 = ""
-                        + "   VALUES('" + ReguId + "','" + ReguName + "'";
+                        + "   VALUES('" + ReguId + "'," + this.AddParam(ReguName);
                     sql += ")";
                     sql1 += ")";
                     sql += sql1;
@@ -956,8 +981,9 @@ namespace TellaDor
             //检查此工艺规程的工艺卡
             try
             {
+                this.cmd.Parameters.Clear();
                 sql = "SELECT ReguNo from itemcard where ReguNo='" + ReguNo + "' and CardId='"+CardId+"'";
-                sql += " and CardName='" + CardName+"'";
+                sql += " and CardName=" + this.AddParam(CardName);
 
                 //按照算法查找
                 cmd.CommandText = sql;
@@ -970,8 +996,9 @@ namespace TellaDor
 
                 if (nCount == 0)
                 {
+                    this.cmd.Parameters.Clear();
                     sql = "Insert Into ItemCard(ReguNo,CardId,CardName)";
-                    sql1 =   "   VALUES('" + ReguNo + "','" + CardId + "','"+CardName+"')";
+                    sql1 =   "   VALUES('" + ReguNo + "','" + CardId + "',"+this.AddParam(CardName)+")";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -1001,7 +1028,8 @@ namespace TellaDor
             DetlTab = "";
             try
             {
-                sql = "SELECT * from CardEnCode where Name='" + Name + "'";
+                this.cmd.Parameters.Clear();
+                sql = "SELECT * from CardEnCode where Name=" + this.AddParam(Name);
                 
 
 
@@ -1040,8 +1068,9 @@ namespace TellaDor
 
 
                     //插入新的工艺卡记录
+                    this.cmd.Parameters.Clear();
                     sql = "Insert Into CardEnCode(CardId,Name,DescTab,DetlTab)";
-                    sql1 = "   VALUES('" + oldCardId + "','" + Name + "','" + DescTab + "','"+DetlTab+"')";
+                    sql1 = "   VALUES('" + oldCardId + "'," + this.AddParam(Name) + ",'" + DescTab + "','"+DetlTab+"')";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -1081,7 +1110,8 @@ namespace TellaDor
             
             try
             {
-                this.cmd.CommandText = "select * from CardDesc where Name='"+CardName+"'";
+                this.cmd.Parameters.Clear();
+                this.cmd.CommandText = "select * from CardDesc where Name="+this.AddParam(CardName);
                 OleDbDataReader dr = this.cmd.ExecuteReader();
                 if (dr.Read())
                 {
@@ -1109,8 +1139,9 @@ namespace TellaDor
             try
             {
                 //写入新的ID
+                this.cmd.Parameters.Clear();
                 this.cmd.CommandText = "INSERT INTO  CardDesc(CardId,Name,CardType,DescTab,DetlTab)"
-                    + "   VALUES('" + CardId + "','" + CardName + "'," + CardType + ",'" + DescTab + "','" + DetlTab + "')";
+                    + "   VALUES('" + CardId + "'," + this.AddParam(CardName) + "," + CardType + ",'" + DescTab + "','" + DetlTab + "')";
                 this.cmd.ExecuteNonQuery();
                 if (CardType == 1)
                 {
@@ -1277,8 +1308,9 @@ namespace TellaDor
 
                 if (Flag == 1)
                 {
+                    this.cmd.Parameters.Clear();
                     this.cmd.CommandText = "Insert Into itemdetl(ItemId,childId,Name,Code,ProdCode,ItemType,PFlag)"
-                    + "   VALUES('" + ItemId + "', '" + ChildId + "','" + Name + "','" + Code + "','" + ProdCode + "'," + nItemType + ",1)";
+                    + "   VALUES('" + ItemId + "', '" + ChildId + "'," + this.AddParam(Name) + "," + this.AddParam(Code) + "," + this.AddParam(ProdCode) + "," + nItemType + ",1)";
                     this.cmd.ExecuteNonQuery();
                 }
                 else
@@ -1302,8 +1334,9 @@ namespace TellaDor
 
             try
             {
+                this.cmd.Parameters.Clear();
                 this.cmd.CommandText = "Insert Into CardRela(ReguNo,CardName,SubCardName,CardId,SubCardId,SerialNo)"
-                + "   VALUES('" + ReguNo + "', '" + CardName + "','" + SubCardName + "','" + CardId + "','" + SubCardId + "','" + SerialNo + "')";
+                + "   VALUES('" + ReguNo + "', " + this.AddParam(CardName) + "," + this.AddParam(SubCardName) + ",'" + CardId + "','" + SubCardId + "'," + this.AddParam(SerialNo) + ")";
                 this.cmd.ExecuteNonQuery();
                 return 1;
             }
@@ -1508,6 +1541,13 @@ namespace TellaDor
 
         }
 
+        //添加参数, 返回它在SQL中的标记
+        private string AddParam(object Value)
+        {
+            this.cmd.Parameters.AddWithValue("?", Value);
+            return "?";
+        }
+
         //判断字符串是否为数字类型
         private bool IsNumeric(string value)
         {
@@ -1547,8 +1587,9 @@ namespace TellaDor
                 this.cmd.ExecuteNonQuery();
 
                 //生成新记录
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO Itemdesc( PaperId,ProdCode ";
-                tempStr1 = "  VALUES('" + TempItemId + "','" + this.gProdCode + "'";
+                tempStr1 = "  VALUES('" + TempItemId + "'," + this.AddParam(this.gProdCode);
                 nCount = 0;
                 for (i = 0; i < this.Header.mCol.Count; i++)
                 {
@@ -1564,12 +1605,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -1615,9 +1656,10 @@ namespace TellaDor
                 this.cmd.ExecuteNonQuery();
 
                 //生成新记录
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO Itemdetl( ItemId , ChildId,ProdCode,ItemType,ItemSort  ";
 				tempStr1 = "  VALUES('" + ItemId + "','"
-					+ TempDetlId + "','" +this.gProdCode + "',3,"+this.gItemSort;
+					+ TempDetlId + "'," +this.AddParam(this.gProdCode) + ",3,"+this.gItemSort;
 				nCount = 0;
 				for(i = 0;i<this.DetlTab.mCol.Count; i++)
 				{
@@ -1634,12 +1676,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
 					}
                    
@@ -2266,8 +2308,9 @@ namespace TellaDor
                 this.AddDataFile(PaperId, this.gReguId,this.gFileName,this.gFullPathFileName,this.gFileType);
                 
                 //生成新记录
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO ItemRegu(ReguNo, ItemId , ReguId,ItemDocId,FileName  ";
-                tempStr1 = "  VALUES('" + this.gReguNo + "','" + PaperId + "','" + this.gReguId + "','" + this.gDocItemId + "','" + this.gFileName + "'";
+                tempStr1 = "  VALUES('" + this.gReguNo + "','" + PaperId + "','" + this.gReguId + "','" + this.gDocItemId + "'," + this.AddParam(this.gFileName);
                 nCount = 0;
                 for (i = 0; i < this.CommonInfo.mCol.Count; i++)
                 {
@@ -2284,12 +2327,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -2323,6 +2366,7 @@ namespace TellaDor
             System.Collections.ArrayList fldNameAry = new System.Collections.ArrayList();
             try
             {
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO [" + this.gTableDesc + "]( ReguNo  ";
                 tempStr1 = "  VALUES('" + ReguNo + "'";
                 nCount = 0;
@@ -2341,12 +2385,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -2379,8 +2423,9 @@ namespace TellaDor
             System.Collections.ArrayList fldNameAry = new System.Collections.ArrayList();
             try
             {
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO [" + TabName + "]( ReguNo,SerialNo,SNo,RowNo  ";
-                tempStr1 = "  VALUES('" + ReguNo + "','" + SerialNo + "','" + SNo + "'," + RowNo;
+                tempStr1 = "  VALUES('" + ReguNo + "'," + this.AddParam(SerialNo) + "," + this.AddParam(SNo) + "," + RowNo;
                 nCount = 0;
                 for (i = 0; i < hash.mCol.Count; i++)
                 {
@@ -2398,12 +2443,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -2440,8 +2485,9 @@ namespace TellaDor
             System.Collections.ArrayList fldNameAry = new System.Collections.ArrayList();
             try
             {
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO [" + TabName + "]( ReguNo,SerialNo,RowNo  ";
-                tempStr1 = "  VALUES('" + ReguNo + "','" + SerialNo + "'," + RowNo;
+                tempStr1 = "  VALUES('" + ReguNo + "'," + this.AddParam(SerialNo) + "," + RowNo;
                 nCount = 0;
                 for (i = 0; i < hash.mCol.Count; i++)
                 {
@@ -2458,12 +2504,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -2502,8 +2548,9 @@ namespace TellaDor
             System.Collections.ArrayList fldNameAry = new System.Collections.ArrayList();
             try
             {
+                this.cmd.Parameters.Clear();
                 tempStr = "INSERT INTO [" + TabName + "]( ReguNo,SerialNo  ";
-                tempStr1 = "  VALUES('" + ReguNo + "','" + SerialNo + "'";
+                tempStr1 = "  VALUES('" + ReguNo + "'," + this.AddParam(SerialNo);
                 nCount = 0;
                 for (i = 0; i < hash.mCol.Count; i++)
                 {
@@ -2520,12 +2567,12 @@ namespace TellaDor
                             if (item.nType == 1 || item.nType == 2)
                             {
                                 if (this.IsNumeric(item.Value))
-                                    tempStr1 += "," + item.Value;
+                                    tempStr1 += "," + this.AddParam(double.Parse(item.Value));
                                 else
                                     tempStr1 += ",0";
                             }
                             else
-                                tempStr1 += ",'" + item.Value + "'";
+                                tempStr1 += "," + this.AddParam(item.Value);
                         }
                     }
                 }
@@ -2691,6 +2738,7 @@ namespace TellaDor
                             else
                             {
                                 dr1.Close();
+                                this.cmd.Parameters.Clear();
                                 sql1 = "  VALUES('" + TempV + "','" + ChildId + "','" + this.gProdCode + "',3," + this.gItemSort;
                                 nCount = 0;
                                 for (int i = 0; i < this.DetlTab.mCol.Count; i++)
@@ -2700,7 +2748,7 @@ namespace TellaDor
                                         TempV = "";
                                     else
                                         TempV = drPart[item.MapName].ToString().Trim();
-                                    sql1 += ",'" + TempV + "'";
+                                    sql1 += "," + this.AddParam(TempV);
 
                                 }
 
@@ -2740,12 +2788,13 @@ namespace TellaDor
             //检查是否存在满足条件的记录
             try
             {
+                this.cmd.Parameters.Clear();
                 sql = "SELECT ItemId from itemencode where ProdCode='" + this.gProdCode + "'";
                 if (Code != "")
                 {
 
                     sql += " and ";
-                    sql += "  Code='" + Code + "'";
+                    sql += "  Code=" + this.AddParam(Code);
                     Flag = 1;
                 }
 
@@ -2753,7 +2802,7 @@ namespace TellaDor
                 {
 
                     sql += " and ";
-                    sql += "  Name='" + Name + "'";
+                    sql += "  Name=" + this.AddParam(Name);
                     Flag = 1;
                 }
                 if (Material != "")
@@ -2761,12 +2810,12 @@ namespace TellaDor
                     if (Flag == 0)
                     {
                         sql += " and ";
-                        sql += "  Code='" + Code + "'";
+                        sql += "  Code=" + this.AddParam(Code);
                         sql += " and ";
-                        sql += "  Name='" + Name + "'";
+                        sql += "  Name=" + this.AddParam(Name);
                     }
                     sql += " and ";
-                    sql += "  Material='" + Material + "'";
+                    sql += "  Material=" + this.AddParam(Material);
                     Flag = 1;
                 }
                 if (Flag == 0)
@@ -2774,7 +2823,7 @@ namespace TellaDor
                 if (Spec != "")
                 {
                     sql += " and ";
-                    sql += "  Spec='" + Spec + "'";
+                    sql += "  Spec=" + this.AddParam(Spec);
                     Flag = 1;
 
                 }
@@ -2806,10 +2855,11 @@ namespace TellaDor
                     dr.Close();
 
                     //插入新的信息
+                    this.cmd.Parameters.Clear();
                     sql = ""
                         + "Insert Into ItemEnCode(ItemId,ProdCode,Code,Name,Spec,Material,Flag)";
                     sql1 = ""
-                        + "   VALUES('" + sItemId + "','" + this.gProdCode + "','" + Code + "','" + Name + "','" + Spec + "','" + Material + "'," + flag + ")";
+                        + "   VALUES('" + sItemId + "','" + this.gProdCode + "'," + this.AddParam(Code) + "," + this.AddParam(Name) + "," + this.AddParam(Spec) + "," + this.AddParam(Material) + "," + flag + ")";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();

@@ -9,6 +9,7 @@ namespace System.Data.OleDb
     {
         public string CommandText = "";
         public OleDbTransaction Transaction;
+        public OleDbParameterCollection Parameters = new OleDbParameterCollection();
 
         private OleDbConnection connection;
 
@@ -39,8 +40,14 @@ namespace System.Data.OleDb
                 return "[" + m.Groups[1].Value + "].";
             }, RegexOptions.IgnoreCase);
 
+            //参数: 依次对应引号与方括号以外的 ? 标记
+            int n = 0;
+            sql = Regex.Replace(sql, @"'[^']*'|\[[^\]]*\]|\?", m => m.Value == "?" ? "$p" + (++n) : m.Value);
+
             SqliteCommand inner = this.connection.Inner.CreateCommand();
             inner.CommandText = sql;
+            for (int i = 0; i < this.Parameters.Values.Count; i++)
+                inner.Parameters.AddWithValue("$p" + (i + 1), this.Parameters.Values[i]);
             if (this.Transaction != null)
                 inner.Transaction = this.Transaction.Inner;
             return inner;

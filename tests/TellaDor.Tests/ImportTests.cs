@@ -106,6 +106,35 @@ namespace TellaDor.Tests
         }
 
         [Fact]
+        public void ExbValuesWithQuotesAndGroupedNumbersAreStored()
+        {
+            string file = this.Write("q.exb.txt", Exb.Replace("名称=减速器", "名称=O'Neil减速器").Replace("名称=箱体", "名称=O'Ring座").Replace("数量=1", "数量=1,000"));
+            this.Data.InitForExb();
+
+            string id = this.Data.InputExbData(file, file, 1);
+
+            Assert.Equal("1000000000000001", id);
+            Assert.Equal("O'Neil减速器", this.Query("select Name from ItemDesc").Rows[0]["Name"]);
+            Assert.Equal(1000.0, this.Query("select Quantity from ItemDetl where Name='O''Ring座'").Rows[0]["Quantity"]);
+            Assert.Equal(2, this.Count("ItemDetl"));
+        }
+
+        [Fact]
+        public void ExbWithAnEmptyFirstEncodeAttributeFindsItsItem()
+        {
+            // 标题栏的编码字段: 规格在代号之前, 输入中没有规格
+            this.Exec("DELETE FROM FldMap WHERE DescName='标题栏' AND FldName='Code'");
+            this.Exec("UPDATE FldMap SET EnCode=2 WHERE DescName='标题栏' AND FldName='Spec'");
+            this.Exec("INSERT INTO FldMap(TabName,FldName,MapName,RefName,Type,DescName,OrderNo,EnCode) VALUES('ItemDesc','Code','代号','代号',0,'标题栏',1,2)");
+            string file = this.Write("a100.exb.txt", Exb);
+            this.Data.InitForExb();
+
+            Assert.Equal("1000000000000001", this.Data.InputExbData(file, file, 1));
+            Assert.Equal("1000000000000001", this.Data.InputExbData(file, file, 1));
+            Assert.Equal(0, this.Data.gErrorCode);
+        }
+
+        [Fact]
         public void ExbOfAListedPartReusesItsIdAndMarksItAnAssembly()
         {
             this.Data.InitForExb();
@@ -174,6 +203,20 @@ namespace TellaDor.Tests
         }
 
         [Fact]
+        public void CxpValuesWithQuotesAreStored()
+        {
+            string file = this.Write("q.cxp.txt", Cxp.Replace("零件名称=箱体", "零件名称=O'Ring座").Replace("卡片名称=工序卡10", "卡片名称=工序卡'10").Replace("名称=立铣刀", "名称=D'立铣刀"));
+            this.Data.InitForCxp();
+
+            string id = this.Data.InputCxpData(file, file, 2);
+
+            Assert.NotEqual("", id);
+            Assert.Equal("O'Ring座", this.Query("select PartName from ItemRegu where ItemId='" + id + "'").Rows[0]["PartName"]);
+            Assert.Equal(1, this.Count("刀具明细", "Name='D''立铣刀'"));
+            Assert.Equal(1, this.Count("CardRela", "SubCardName='工序卡''10'"));
+        }
+
+        [Fact]
         public void CxpWithoutPartCodeIsError602()
         {
             string exb = this.Write("a100.exb.txt", Exb);
@@ -227,6 +270,23 @@ namespace TellaDor.Tests
             Assert.Equal(2, this.Count("ItemDetl", "ItemId='" + root + "'"));
             Assert.Equal(1, this.Count("ItemDetl", "ItemId='" + root + "' and Name='箱体' and Material='HT200'"));
             Assert.Equal(3, this.Count("ItemDetl"));
+        }
+
+        [Fact]
+        public void XmlProductValuesWithQuotesAreStored()
+        {
+            string file = Path.Combine(this.Dir, "q.xml");
+            File.WriteAllText(file, """
+                <PRODUCT>
+                  <PARTLIST><代号>A100</代号><名称>减速器</名称><规格/><材料/><装配代号/></PARTLIST>
+                  <PARTLIST><代号>A100-1</代号><名称>O'Ring座</名称><规格/><材料/><装配代号>A100</装配代号></PARTLIST>
+                </PRODUCT>
+                """);
+            this.Data.InitForXMLProduct();
+
+            Assert.Equal(1, this.Data.InputXMLProduct(file));
+
+            Assert.Equal(1, this.Count("ItemDetl", "Name='O''Ring座'"));
         }
 
         [Fact]
