@@ -191,7 +191,6 @@ namespace TellaDor
         public string InputExbData(string txtFilename, string exbFilename,int FileType)
 		{
             string DataStr = "";
-            string DetlStr = "";
             try
             {
 
@@ -246,7 +245,6 @@ namespace TellaDor
         //处理标题栏输入
         private string InputExbHeader()
         {
-            string TempItemId = "";
             string TempStr1 = "";
             string TempStr2="";
             string FileLine = "";
@@ -751,7 +749,6 @@ namespace TellaDor
             string PaperId = "";
             string sql = "";
             string sql1 = "";
-            string sql2 = "";
             int flag = 2;
             int nCount = 0;
             long nItemId = 0;
@@ -844,7 +841,6 @@ namespace TellaDor
             string ReguNo = "";
             string sql = "";
             string sql1 = "";
-            string sql2 = "";
  
             int nCount = 0;
             long nItemId = 0;
@@ -912,7 +908,6 @@ namespace TellaDor
             string ReguId = "";
             string sql = "";
             string sql1 = "";
-            string sql2 = "";
 
             int nCount = 0;
             long nItemId = 0;
@@ -973,7 +968,6 @@ namespace TellaDor
 
         private string GenCxpCardNo(string ReguNo, string CardId, string CardName)
         {
-            string oldCardNo = "";
             string sql = "";
             string sql1 = "";
 
@@ -1189,8 +1183,6 @@ namespace TellaDor
         //得到输入映射关系
         private CDHash GetInputInfo(string sCon)
         {
-            OleDbDataAdapter da = new OleDbDataAdapter();
-            DataSet localDs = new DataSet();
 
             CDHash hash = new CDHash();
             try
@@ -2647,7 +2639,6 @@ namespace TellaDor
                 string tempStr = "";
                 System.Data.DataSet ds = new System.Data.DataSet();
                 ds.ReadXml(xmlFileName);
-                int nCount = 0;
                 string sql = "";
                 string sql1 = "";
                 string sql2 = "";
@@ -2675,7 +2666,6 @@ namespace TellaDor
 
                 sql = "INSERT INTO Itemdetl( ItemId , ChildId,ProdCode,ItemType,ItemSort  ";
 
-                nCount = 0;
                 for (int i = 0; i < this.DetlTab.mCol.Count; i++)
                 {
                     item = (CDItem)this.DetlTab.mCol[i];
@@ -2740,7 +2730,6 @@ namespace TellaDor
                                 dr1.Close();
                                 this.cmd.Parameters.Clear();
                                 sql1 = "  VALUES('" + TempV + "','" + ChildId + "','" + this.gProdCode + "',3," + this.gItemSort;
-                                nCount = 0;
                                 for (int i = 0; i < this.DetlTab.mCol.Count; i++)
                                 {
                                     item = (CDItem)this.DetlTab.mCol[i];
@@ -2777,7 +2766,6 @@ namespace TellaDor
             string sItemId = "";
             string sql = "";
             string sql1 = "";
-            string sql2 = "";
 
             int nCount = 0;
             long nItemId = 0;
