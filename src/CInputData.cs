@@ -507,14 +507,15 @@ namespace TellaDor
         //得到EXB生成编码
         private string GenSydatoSumEnCode(int flag)
         {
-            string cWorkSheetId = "";
+            string sItemId = "";
             string sql = "";
             string sql1 = "";
-            string sql2 = "";
-            string TempValue = "";
-            string TempValue1 = "";
-            string TempValue2 = "";
-            string TempValue3 = "";
+            string FldName = "";
+            string FldValue = "";
+            string Code = "";
+            string Name = "";
+            string Spec = "";
+            string Material = "";
             string TempV = "";
             int i;
             int nCount = 0;
@@ -546,24 +547,24 @@ namespace TellaDor
 
                     for (i = 0; i < this.HeaderEnCodeAttrib.Count; i++)
                     {
-                        sql1 = this.HeaderEnCodeAttrib[i].ToString();
-                        sql2 = this.Header.GetValue(sql1);
-                        if (sql1 == "Code")
+                        FldName = this.HeaderEnCodeAttrib[i].ToString();
+                        FldValue = this.Header.GetValue(FldName);
+                        if (FldName == "Code")
                         {
                             if (i == 0)
-                                sql += " and (((" + sql1 + "=" + this.AddParam(sql2) + ")";
+                                sql += " and (((" + FldName + "=" + this.AddParam(FldValue) + ")";
                             else
-                                sql += " and (" + sql1 + "=" + this.AddParam(sql2) + ")";
+                                sql += " and (" + FldName + "=" + this.AddParam(FldValue) + ")";
 
                         }
                         else
                         {
-                            if (sql2 != "")
+                            if (FldValue != "")
                             {
                                 if (i == 0)
-                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
+                                    sql += " and (((" + FldName + " is null Or " + FldName + " ='' Or " + FldName + "=" + this.AddParam(FldValue) + ")";
                                 else
-                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
+                                    sql += " and (" + FldName + " is null Or " + FldName + " ='' Or " + FldName + "=" + this.AddParam(FldValue) + ")";
 
                             }
                             else if (i == 0)
@@ -577,23 +578,23 @@ namespace TellaDor
                 {
                     for (i = 0; i < this.DetlEnCodeAttrib.Count; i++)
                     {
-                        sql1 = this.DetlEnCodeAttrib[i].ToString();
-                        sql2 = this.DetlTab.GetValue(sql1);
-                        if (sql1 == "Code" || sql1=="Name")
+                        FldName = this.DetlEnCodeAttrib[i].ToString();
+                        FldValue = this.DetlTab.GetValue(FldName);
+                        if (FldName == "Code" || FldName=="Name")
                         {
                             if (i == 0)
-                                sql += " and (((" + sql1 + "=" + this.AddParam(sql2) + ")";
+                                sql += " and (((" + FldName + "=" + this.AddParam(FldValue) + ")";
                             else
-                                sql += " and (" + sql1 + "=" + this.AddParam(sql2) + ")";
+                                sql += " and (" + FldName + "=" + this.AddParam(FldValue) + ")";
                         }
                         else
                         {
-                            if (sql2 != "")
+                            if (FldValue != "")
                             {
                                 if (i == 0)
-                                    sql += " and (((" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
+                                    sql += " and (((" + FldName + " is null Or " + FldName + " ='' Or " + FldName + "=" + this.AddParam(FldValue) + ")";
                                 else
-                                    sql += " and (" + sql1 + " is null Or " + sql1 + " ='' Or " + sql1 + "=" + this.AddParam(sql2) + ")";
+                                    sql += " and (" + FldName + " is null Or " + FldName + " ='' Or " + FldName + "=" + this.AddParam(FldValue) + ")";
 
                             }
                             else if (i == 0)
@@ -607,20 +608,20 @@ namespace TellaDor
                 //查找用以判断的字符串
                 if (flag == 0)
                 {
-                    TempValue = this.Header.GetValue("Code");
-                    TempValue1 = this.Header.GetValue("Name");
-                    TempValue2 = this.Header.GetValue("Spec");
-                    TempValue3 = this.Header.GetValue("Material");
-                    if (TempValue == "")
+                    Code = this.Header.GetValue("Code");
+                    Name = this.Header.GetValue("Name");
+                    Spec = this.Header.GetValue("Spec");
+                    Material = this.Header.GetValue("Material");
+                    if (Code == "")
                         return "";
                 }
                 else
                 {
-                    TempValue = this.DetlTab.GetValue("Code");
-                    TempValue1 = this.DetlTab.GetValue("Name");
-                    TempValue2 = this.DetlTab.GetValue("Spec");
-                    TempValue3 = this.DetlTab.GetValue("Material");
-                    if (TempValue == "" && TempValue1 == "" && TempValue3 == "")
+                    Code = this.DetlTab.GetValue("Code");
+                    Name = this.DetlTab.GetValue("Name");
+                    Spec = this.DetlTab.GetValue("Spec");
+                    Material = this.DetlTab.GetValue("Material");
+                    if (Code == "" && Name == "" && Material == "")
                         return "";
                 }
                 //按照算法查找
@@ -628,7 +629,7 @@ namespace TellaDor
                 dr = cmd.ExecuteReader();
                 if (dr.Read())
                 {
-                    cWorkSheetId = dr["ItemId"].ToString();
+                    sItemId = dr["ItemId"].ToString();
                     nCount = 1;
                 }
                 dr.Close();
@@ -643,11 +644,11 @@ namespace TellaDor
                     if (dr.Read() && !dr.IsDBNull(0))
                     {
                         nItemId = (long.Parse(dr.GetString(0)) + 1);
-                        cWorkSheetId = nItemId.ToString().Trim();
+                        sItemId = nItemId.ToString().Trim();
                     }
                     else
                     {
-                        cWorkSheetId = "1000000000000001";
+                        sItemId = "1000000000000001";
                     }
                     dr.Close();
 
@@ -655,7 +656,7 @@ namespace TellaDor
                     sql = ""
                         + "Insert Into ItemEnCode(ItemId,ProdCode,Code,Name,Spec,Material,Flag)";
                     sql1 = ""
-                        + "   VALUES('" + cWorkSheetId + "'," + this.AddParam(this.gProdCode) + "," + this.AddParam(TempValue) + "," + this.AddParam(TempValue1) + "," + this.AddParam(TempValue2) + "," + this.AddParam(TempValue3) + "," + flag + ")";
+                        + "   VALUES('" + sItemId + "'," + this.AddParam(this.gProdCode) + "," + this.AddParam(Code) + "," + this.AddParam(Name) + "," + this.AddParam(Spec) + "," + this.AddParam(Material) + "," + flag + ")";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -664,19 +665,19 @@ namespace TellaDor
                 else if(flag==1)
                 {
                     sql = "Update ItemEnCode set Flag="+flag;
-                    if (TempValue != "")
-                        sql += ", Code=" + this.AddParam(TempValue);
-                    if (TempValue1 != "")
-                        sql += ", Name=" + this.AddParam(TempValue1);
-                    if (TempValue2 != "")
-                        sql += ", Spec=" + this.AddParam(TempValue2);
-                    if (TempValue3 != "")
-                        sql += ", Material=" + this.AddParam(TempValue3);
-                    sql += "  where ItemId='" + cWorkSheetId+"'";
+                    if (Code != "")
+                        sql += ", Code=" + this.AddParam(Code);
+                    if (Name != "")
+                        sql += ", Name=" + this.AddParam(Name);
+                    if (Spec != "")
+                        sql += ", Spec=" + this.AddParam(Spec);
+                    if (Material != "")
+                        sql += ", Material=" + this.AddParam(Material);
+                    sql += "  where ItemId='" + sItemId+"'";
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                 }
-                return cWorkSheetId;
+                return sItemId;
 
             }
             catch
@@ -688,40 +689,40 @@ namespace TellaDor
         //得到CAPPMAN文件编码
         private string GenSydatoCappManEnCode(int flag)
         {
-            string cWorkSheetId = "";
-            string TempValue1 = "";
-            string TempValue = "";
-            string TempValue2 = "";
-            string TempValue3 = "";
+            string sItemId = "";
+            string Name = "";
+            string Code = "";
+            string Spec = "";
+            string Material = "";
 
             this.gItemSort = 0;
             //查找CAPPMAN的零件编号名称
             try
             {
-                cWorkSheetId = this.gProdCode;
+                sItemId = this.gProdCode;
                 if (flag == 0)
                 {
-                    TempValue = this.Header.GetValue("Code");
-                    TempValue1 = this.Header.GetValue("Name");
-                    TempValue2 = this.Header.GetValue("Spec");
-                    TempValue3 = this.Header.GetValue("Material");
+                    Code = this.Header.GetValue("Code");
+                    Name = this.Header.GetValue("Name");
+                    Spec = this.Header.GetValue("Spec");
+                    Material = this.Header.GetValue("Material");
                 }
                 else
                 {
-                    TempValue = this.DetlTab.GetValue("Code");
-                    TempValue1 = this.DetlTab.GetValue("Name");
-                    TempValue2 = this.DetlTab.GetValue("Spec");
-                    TempValue3 = this.DetlTab.GetValue("Material");
+                    Code = this.DetlTab.GetValue("Code");
+                    Name = this.DetlTab.GetValue("Name");
+                    Spec = this.DetlTab.GetValue("Spec");
+                    Material = this.DetlTab.GetValue("Material");
                 }
                 //生成零件编号
-                if (TempValue != "")
+                if (Code != "")
                 {
-                    cWorkSheetId = cWorkSheetId + ":" + TempValue;
-                    if (TempValue.Length > 2)
+                    sItemId = sItemId + ":" + Code;
+                    if (Code.Length > 2)
                     {
-                        if (TempValue.Substring(0, 2).ToUpper() == "GB")
+                        if (Code.Substring(0, 2).ToUpper() == "GB")
                         {
-                            cWorkSheetId = cWorkSheetId + "(" + TempValue1 + TempValue2 + ")";
+                            sItemId = sItemId + "(" + Name + Spec + ")";
                             //得到ItemSort
                             this.gItemSort = 1;
 
@@ -730,11 +731,11 @@ namespace TellaDor
                 }
                 else
                 {
-                    cWorkSheetId = cWorkSheetId + ":###" + TempValue1;
+                    sItemId = sItemId + ":###" + Name;
                 }
                 //附加版本
-                cWorkSheetId = cWorkSheetId + ":" + this.gVersion;
-                return cWorkSheetId;
+                sItemId = sItemId + ":" + this.gVersion;
+                return sItemId;
 
             }
             catch
