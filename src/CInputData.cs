@@ -245,8 +245,8 @@ namespace TellaDor
         //处理标题栏输入
         private string InputExbHeader()
         {
-            string TempStr1 = "";
-            string TempStr2="";
+            string MapName = "";
+            string Value="";
             string FileLine = "";
             int Pos = -1;
  
@@ -281,15 +281,15 @@ namespace TellaDor
                     else if (FileLine != "")
                     {
                         //分解字符串
-                        TempStr1 = "";
-                        TempStr2="";
+                        MapName = "";
+                        Value="";
                         Pos = FileLine.IndexOf("=");
                         if (Pos > 0)
                         {
-                            TempStr1 = FileLine.Substring(0, Pos);
-                            TempStr2 = FileLine.Substring(Pos + 1, FileLine.Length - Pos - 1);
-                            if (TempStr2 != "")
-                                this.Header.SetValue(TempStr1, TempStr2);
+                            MapName = FileLine.Substring(0, Pos);
+                            Value = FileLine.Substring(Pos + 1, FileLine.Length - Pos - 1);
+                            if (Value != "")
+                                this.Header.SetValue(MapName, Value);
 
                         }
                     }
@@ -312,8 +312,8 @@ namespace TellaDor
 		{
 			string TempItemId="";
 			string FileLine= "";
-            string TempStr1 = "";
-            string TempStr2 = "";
+            string MapName = "";
+            string Value = "";
             int Pos = -1;
             if (this.gItemId == "")
             {
@@ -347,15 +347,15 @@ namespace TellaDor
                     else if (FileLine != "")
                     {
                         //分解字符串
-                        TempStr1 = "";
-                        TempStr2 = "";
+                        MapName = "";
+                        Value = "";
                         Pos = FileLine.IndexOf("=");
                         if (Pos > 0)
                         {
-                            TempStr1 = FileLine.Substring(0, Pos);
-                            TempStr2 = FileLine.Substring(Pos + 1, FileLine.Length - Pos - 1);
-                            if (TempStr2 != "")
-                                this.DetlTab.SetValue(TempStr1, TempStr2);
+                            MapName = FileLine.Substring(0, Pos);
+                            Value = FileLine.Substring(Pos + 1, FileLine.Length - Pos - 1);
+                            if (Value != "")
+                                this.DetlTab.SetValue(MapName, Value);
 
                         }
                     }
@@ -1012,7 +1012,7 @@ namespace TellaDor
         //生成工艺卡片的编号
         private string GenCardId(string Name, int CardType,out string DescTab,out string DetlTab)
         {
-            string oldCardId = "";
+            string CardId = "";
             string sql = "";
             string sql1 = "";
 
@@ -1033,7 +1033,7 @@ namespace TellaDor
                 OleDbDataReader dr = cmd.ExecuteReader();
                 if (dr.Read())
                 {
-                    oldCardId = dr["CardId"].ToString();
+                    CardId = dr["CardId"].ToString();
                     DescTab = dr["DescTab"].ToString();
                     DetlTab = dr["DetlTab"].ToString();
                     nCount = 1;
@@ -1049,13 +1049,13 @@ namespace TellaDor
                     if (dr.Read() && !dr.IsDBNull(0))
                     {
                         nItemId = (long.Parse(dr.GetString(0)) + 1);
-                        oldCardId = nItemId.ToString().Trim();
+                        CardId = nItemId.ToString().Trim();
                         nItemId = (long.Parse(dr.GetString(1)) + 1);
                         DetlTab = nItemId.ToString().Trim();
                     }
                     else
                     {
-                        oldCardId = "1000000000000001";
+                        CardId = "1000000000000001";
                         DetlTab = "101";
                     }
                     dr.Close();
@@ -1065,7 +1065,7 @@ namespace TellaDor
                     //插入新的工艺卡记录
                     this.cmd.Parameters.Clear();
                     sql = "Insert Into CardEnCode(CardId,Name,DescTab,DetlTab)";
-                    sql1 = "   VALUES('" + oldCardId + "'," + this.AddParam(Name) + ",'" + DescTab + "','"+DetlTab+"')";
+                    sql1 = "   VALUES('" + CardId + "'," + this.AddParam(Name) + ",'" + DescTab + "','"+DetlTab+"')";
                     sql += sql1;
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -1082,7 +1082,7 @@ namespace TellaDor
                     DetlTab = DetlTab + "T";
                 }
 
-                return oldCardId;
+                return CardId;
             }
             catch
             {
@@ -1182,7 +1182,7 @@ namespace TellaDor
         }
 
         //得到输入映射关系
-        private CDHash GetInputInfo(string sCon)
+        private CDHash GetInputInfo(string DescName)
         {
 
             CDHash hash = new CDHash();
@@ -1190,7 +1190,7 @@ namespace TellaDor
             {
                 OleDbCommand cmd1 = this.Cn.CreateCommand();
 
-                cmd1.CommandText = "select distinct  d.TabName,d.FldName,d.MapName,d.Type from FldMap d where d.DescName='" + sCon + "'";
+                cmd1.CommandText = "select distinct  d.TabName,d.FldName,d.MapName,d.Type from FldMap d where d.DescName='" + DescName + "'";
 
                 OleDbDataReader dr1 = cmd1.ExecuteReader();
                 while (dr1.Read())
@@ -1205,12 +1205,12 @@ namespace TellaDor
             }
         }
         //得到输入映射关系
-        private CDHash GetCxpInputInfo(string sCon)
+        private CDHash GetCxpInputInfo(string DescName)
         {
             CDHash hash = new CDHash();
             try
             {
-                cmd.CommandText = "select distinct  d.TabName,d.FldName,d.MapName,d.Type from FldMap d where d.DescName='" + sCon + "'";
+                cmd.CommandText = "select distinct  d.TabName,d.FldName,d.MapName,d.Type from FldMap d where d.DescName='" + DescName + "'";
 
                 OleDbDataReader dr1 = cmd.ExecuteReader();
                 while (dr1.Read())
